@@ -168,8 +168,8 @@ namespace JALVIRIO.Controls
             // The colored border is drawn only when the standard border is off.
             if (BorderStyle == BorderStyle.None)
             {
-                Pen pen = new Pen(BorderColor, 2.0f);
-                e.Graphics.DrawRectangle(pen, 0, 0, Bounds.Width, Bounds.Height);
+                using (Pen pen = new Pen(BorderColor, 2.0f))
+                    e.Graphics.DrawRectangle(pen, 0, 0, Bounds.Width, Bounds.Height);
             }
         }
 
