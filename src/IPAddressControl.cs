@@ -238,7 +238,6 @@ namespace JALVIRIO.Controls
             // this handler again.
             if (modified == int.MinValue || modified < OctetValueMIN || modified > OctetValueMAX)
             {
-                modified = 0;
                 mtb.Text = "0";
             }
 
